@@ -1,0 +1,560 @@
+namespace KNmAjcauBD
+{
+    using KactusDiscovery;
+    using Midas;
+    using System;
+    using System.ServiceModel;
+    using System.Runtime.InteropServices;
+
+    /// <summary>
+    /// AutoDual exposes a dual interface for late- and early-bound COM clients; the ProgId is what
+    /// those clients use to create it.
+    /// </summary>
+    [ClassInterface(ClassInterfaceType.AutoDual), ComVisible(true), Guid("CA532668-0BD4-4E87-9158-D06D438A55FC"), ProgId("KNmAjcauBD.KNmAjcau")]
+    public class KNmAjcau : IAppServerBridge, IAppServer, IDisposable
+    {
+        private ServiceReference.IKNmAjcauWCF com;
+        private object g_data_in;
+        private object g_data_out;
+        private string g_Txterror;
+        private string g_valueA;
+        private string g_valueB;
+        /// <summary>
+        /// Spanish inactivity notice shown to COM callers on timeouts and connection loss.
+        /// </summary>
+        private string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
+
+        public KNmAjcau()
+        {
+        }
+
+        public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
+        {
+            object obj2;
+            try
+            {
+                obj2 = this.com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                if (obj2 == null)
+                {
+                    // A null result becomes DBNull.Value so the COM caller receives a Null variant
+                    // rather than Nothing.
+                    return System.DBNull.Value;
+                }
+                return obj2;
+            }
+            catch (FaultException exception)
+            {
+                throw new COMException(exception.Message);
+            }
+            catch (CommunicationException)
+            {
+                // A dropped connection or a timeout gets one reconnect and one retry. The retry
+                // sits outside any handler, so its exceptions reach the COM caller unwrapped.
+                InicializaServer();
+                obj2 = this.com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                if (obj2 == null)
+                {
+                    return System.DBNull.Value;
+                }
+                return obj2;
+            }
+            catch (System.TimeoutException)
+            {
+                InicializaServer();
+                obj2 = this.com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                if (obj2 == null)
+                {
+                    return System.DBNull.Value;
+                }
+                return obj2;
+            }
+            catch (System.Exception exception3)
+            {
+                throw new COMException(Convert.ToString(exception3.GetType().FullName) + exception3.Message);
+            }
+        }
+
+        public object AS_DataRequest(string ProviderName, object Data)
+        {
+            object[] objArray;
+            // A Null variant from COM is sent as a one-element array holding an empty string,
+            // because the contract takes object[]. Any other value that is not object[] makes the
+            // cast throw InvalidCastException, which surfaces as a COMException.
+            if (!(Data is System.DBNull))
+            {
+                objArray = (object[])Data;
+            }
+            else
+            {
+                objArray = new object[] { "" };
+            }
+            try
+            {
+                return this.com.AS_DataRequest(ProviderName, objArray);
+            }
+            catch (FaultException exception)
+            {
+                throw new COMException(exception.Message);
+            }
+            catch (CommunicationException)
+            {
+                // Only communication failures are retried here; a timeout goes straight back to
+                // the caller with the inactivity message.
+                InicializaServer();
+                return this.com.AS_DataRequest(ProviderName, objArray);
+            }
+            catch (System.TimeoutException exception3)
+            {
+                throw new COMException(Convert.ToString(exception3.GetType().FullName) + Message);
+            }
+            catch (System.Exception exception4)
+            {
+                throw new COMException(Convert.ToString(exception4.GetType().FullName) + exception4.Message);
+            }
+        }
+
+        public void AS_Execute(string ProviderName, string CommandText, ref object Params, ref object OwnerData)
+        {
+            try
+            {
+                this.com.AS_Execute(ProviderName, CommandText, ref Params, ref OwnerData);
+            }
+            catch (FaultException exception)
+            {
+                throw new COMException(exception.Message);
+            }
+            catch (CommunicationException exception2)
+            {
+                // No reconnect here: the command is not replayed, and communication failures
+                // report only their own message.
+                throw new COMException(exception2.Message);
+            }
+            catch (System.TimeoutException exception3)
+            {
+                throw new COMException(Convert.ToString(exception3.GetType().FullName) + Message);
+            }
+            catch (System.Exception exception4)
+            {
+                throw new COMException(Convert.ToString(exception4.GetType().FullName) + exception4.Message);
+            }
+        }
+
+        public object AS_GetParams(string ProviderName, ref object OwnerData)
+        {
+            try
+            {
+                return this.com.AS_GetParams(ProviderName, ref OwnerData);
+            }
+            catch (FaultException exception)
+            {
+                throw new COMException(exception.Message);
+            }
+            catch (CommunicationException)
+            {
+                InicializaServer();
+                return this.com.AS_GetParams(ProviderName, ref OwnerData);
+            }
+            catch (System.TimeoutException exception3)
+            {
+                throw new COMException(Convert.ToString(exception3.GetType().FullName) + Message);
+            }
+            catch (System.Exception exception4)
+            {
+                throw new COMException(Convert.ToString(exception4.GetType().FullName) + exception4.Message);
+            }
+        }
+
+        public object AS_GetProviderNames()
+        {
+            try
+            {
+                return this.com.AS_GetProviderNames();
+            }
+            catch (FaultException exception)
+            {
+                throw new COMException(exception.Message);
+            }
+            catch (CommunicationException)
+            {
+                InicializaServer();
+                return this.com.AS_GetProviderNames();
+            }
+            catch (System.TimeoutException exception3)
+            {
+                throw new COMException(Convert.ToString(exception3.GetType().FullName) + Message);
+            }
+            catch (System.Exception exception4)
+            {
+                throw new COMException(Convert.ToString(exception4.GetType().FullName) + exception4.Message);
+            }
+        }
+
+        public object AS_GetRecords(string ProviderName, int Count, out int RecsOut, int Options, string CommandText, ref object Params, ref object OwnerData)
+        {
+            if (CommandText == null)
+            {
+                CommandText = "";
+            }
+            // A Null variant is replaced by "" before wrapping, so the server receives { "" }. A
+            // non-array value is wrapped as a single-element array.
+            if (Params is System.DBNull)
+            {
+                Params = "";
+            }
+            object[] objArray = null;
+            if ((Params is object[]) && !(Params is System.DBNull))
+            {
+                objArray = (object[])Params;
+            }
+            else
+            {
+                objArray = new object[] { Params };
+            }
+            try
+            {
+                object obj4 = this.com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref objArray, ref OwnerData);
+                // Params always comes back as "", so values the server writes into objArray never
+                // reach the COM caller.
+                Params = "";
+                return obj4;
+            }
+            catch (FaultException exception)
+            {
+                throw new COMException(exception.Message);
+            }
+            catch (CommunicationException)
+            {
+                InicializaServer();
+                object obj3 = this.com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref objArray, ref OwnerData);
+                Params = "";
+                return obj3;
+            }
+            catch (System.TimeoutException)
+            {
+                // Unlike AS_DataRequest, this method also retries after a timeout.
+                InicializaServer();
+                object obj2 = this.com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref objArray, ref OwnerData);
+                Params = "";
+                return obj2;
+            }
+            catch (System.Exception exception3)
+            {
+                throw new COMException(Convert.ToString(exception3.GetType().FullName) + exception3.Message);
+            }
+        }
+
+        public object AS_RowRequest(string ProviderName, object Row, int RequestType, ref object OwnerData)
+        {
+            try
+            {
+                return this.com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
+            }
+            catch (FaultException exception)
+            {
+                throw new COMException(exception.Message);
+            }
+            catch (CommunicationException)
+            {
+                InicializaServer();
+                return this.com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
+            }
+            catch (System.TimeoutException exception3)
+            {
+                throw new COMException(Convert.ToString(exception3.GetType().FullName) + Message);
+            }
+            catch (System.Exception exception4)
+            {
+                throw new COMException(Convert.ToString(exception4.GetType().FullName) + exception4.Message);
+            }
+        }
+
+        public void ActualizarSalidas(string pStCodProg)
+        {
+            try
+            {
+                this.com.ActualizarSalidas(pStCodProg);
+            }
+            catch (FaultException exception)
+            {
+                throw new COMException(exception.Message);
+            }
+            catch (CommunicationException exception2)
+            {
+                // These wrapped calls never reconnect. Connection loss and timeouts both report
+                // the inactivity message, with the type name separated by two spaces.
+                throw new COMException(exception2.GetType().FullName + "  " + Message);
+            }
+            catch (System.TimeoutException exception3)
+            {
+                throw new COMException(exception3.GetType().FullName + "  " + Message);
+            }
+            catch (System.Exception exception4)
+            {
+                throw new COMException(exception4.GetType().FullName + "  " + exception4.Message);
+            }
+        }
+
+        public void AsignaEmpresa(object pDataIN)
+        {
+            try
+            {
+                object[] objArray = (object[])pDataIN;
+                this.com.AsignaEmpresa(objArray);
+            }
+            catch (FaultException exception)
+            {
+                throw new COMException(exception.Message);
+            }
+            catch (CommunicationException exception2)
+            {
+                throw new COMException(exception2.GetType().FullName + "  " + Message);
+            }
+            catch (System.TimeoutException exception3)
+            {
+                throw new COMException(exception3.GetType().FullName + "  " + Message);
+            }
+            catch (System.Exception exception4)
+            {
+                throw new COMException(exception4.GetType().FullName + "  " + exception4.Message);
+            }
+        }
+
+        public void BuscarPathProgramaArreglo(object pArrPrograma, string pStParams, string pStTipUsua, string pStCodUsua, out object pDataOUT)
+        {
+            try
+            {
+                object[] objArray = (object[])pArrPrograma;
+                object[] objArray2 = null;
+                this.com.BuscarPathProgramaArreglo(objArray, pStParams, pStTipUsua, pStCodUsua, out objArray2);
+                pDataOUT = objArray2;
+            }
+            catch (FaultException exception)
+            {
+                throw new COMException(exception.Message);
+            }
+            catch (CommunicationException exception2)
+            {
+                throw new COMException(exception2.GetType().FullName + "  " + Message);
+            }
+            catch (System.TimeoutException exception3)
+            {
+                throw new COMException(exception3.GetType().FullName + "  " + Message);
+            }
+            catch (System.Exception exception4)
+            {
+                throw new COMException(exception4.GetType().FullName + "  " + exception4.Message);
+            }
+        }
+
+        public System.DateTime BuscarFechaServidor()
+        {
+            try
+            {
+                return this.com.BuscarFechaServidor();
+            }
+            catch (FaultException exception)
+            {
+                throw new COMException(exception.Message);
+            }
+            catch (CommunicationException exception2)
+            {
+                throw new COMException(exception2.GetType().FullName + "  " + Message);
+            }
+            catch (System.TimeoutException exception3)
+            {
+                throw new COMException(exception3.GetType().FullName + "  " + Message);
+            }
+            catch (System.Exception exception4)
+            {
+                throw new COMException(exception4.GetType().FullName + "  " + exception4.Message);
+            }
+        }
+
+        public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
+        {
+            object[] objArray;
+            object[] objArray3;
+            try
+            {
+                objArray = (object[])pDataIN;
+                object[] objArray2 = null;
+                object obj2 = this.com.EjecutarSQL(objArray, out objArray2, out pStError);
+                pDataOUT = objArray2;
+                // The contract returns int, so boxing and unboxing to int always matches.
+                return (int)obj2;
+            }
+            catch (FaultException exception)
+            {
+                throw new COMException(exception.Message);
+            }
+            catch (CommunicationException)
+            {
+                // The input is cast again and pDataOUT is reset from a fresh array, so the retry
+                // does not reuse anything from the failed attempt.
+                InicializaServer();
+                objArray = (object[])pDataIN;
+                objArray3 = null;
+                object obj4 = this.com.EjecutarSQL(objArray, out objArray3, out pStError);
+                pDataOUT = objArray3;
+                return (int)obj4;
+            }
+            catch (System.TimeoutException)
+            {
+                InicializaServer();
+                objArray = (object[])pDataIN;
+                objArray3 = null;
+                object obj3 = this.com.EjecutarSQL(objArray, out objArray3, out pStError);
+                pDataOUT = objArray3;
+                return (int)obj3;
+            }
+            catch (System.Exception exception3)
+            {
+                throw new COMException(exception3.GetType().FullName + "  " + exception3.Message);
+            }
+        }
+
+        public int Generic(object pDataIN, out object pDataOUT)
+        {
+            object[] objArray;
+            if (pDataIN is System.DBNull)
+            {
+                objArray = new object[] { "" };
+            }
+            else
+            {
+                objArray = (object[])pDataIN;
+            }
+            try
+            {
+                object[] objArray2 = null;
+                object obj2 = this.com.Generic(objArray, out objArray2);
+                pDataOUT = objArray2;
+                return (int)obj2;
+            }
+            catch (FaultException exception)
+            {
+                throw new COMException(exception.Message);
+            }
+            catch (CommunicationException exception2)
+            {
+                // The type name is joined directly to the message, with no separator.
+                throw new COMException(exception2.GetType().FullName + Message);
+            }
+            catch (System.TimeoutException exception3)
+            {
+                throw new COMException(exception3.GetType().FullName + Message);
+            }
+            catch (System.Exception exception4)
+            {
+                throw new COMException(exception4.GetType().FullName + exception4.Message);
+            }
+        }
+
+        public void Set_Appserver(string valueA, string valueB)
+        {
+            this.g_valueA = valueA;
+            this.g_valueB = valueB;
+            // The endpoint values are kept so InicializaServer can rebuild the channel later; the
+            // channel they replace is not closed.
+            this.com = new ServiceWrapper<ServiceReference.IKNmAjcauWCF>(valueA, valueB).Channel;
+        }
+
+        public int GenerarRMT(object pDataIN)
+        {
+            try
+            {
+                object[] objArray = (object[])pDataIN;
+                return this.com.GenerarRMT(objArray);
+            }
+            catch (FaultException exception)
+            {
+                throw new COMException(exception.Message);
+            }
+            catch (CommunicationException exception2)
+            {
+                throw new COMException(exception2.GetType().FullName + "  " + Message);
+            }
+            catch (System.TimeoutException exception3)
+            {
+                throw new COMException(exception3.GetType().FullName + "  " + Message);
+            }
+            catch (System.Exception exception4)
+            {
+                throw new COMException(exception4.GetType().FullName + "  " + exception4.Message);
+            }
+        }
+
+        /// <summary>
+        /// Rebuilds the channel from the values saved by Set_Appserver, then replays the last login
+        /// payload. Both Set_Appserver and ProgramLogin must have run first. A login result of 1
+        /// turns into a COMException carrying the server's error text.
+        /// </summary>
+        private void InicializaServer()
+        {
+            this.Set_Appserver(this.g_valueA, this.g_valueB);
+            // ProgramLogin reports communication failures and timeouts as 0, not 1, so a login
+            // that fails for those reasons lets the caller's retry go ahead.
+            if (this.ProgramLogin(this.g_data_in, out this.g_data_out, out this.g_Txterror) == 1)
+            {
+                throw new COMException(this.g_Txterror);
+            }
+        }
+
+        private void OnChannelFaulted(object sender, EventArgs e)
+        {
+        }
+
+        public int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError)
+        {
+            try
+            {
+                // The payload is stored before the cast and the call, so InicializaServer can
+                // replay this login after a reconnect even if the call itself fails.
+                this.g_data_in = p_data_in;
+                object[] objArray = (object[])p_data_in;
+                object[] objArray2 = null;
+                int num = this.com.ProgramLogin(objArray, out objArray2, out p_txtError);
+                p_data_out = objArray2;
+                return num;
+            }
+            catch (FaultException exception)
+            {
+                throw new COMException(exception.Message);
+            }
+            catch (CommunicationException exception2)
+            {
+                // Connection failures are returned as a status of 0 with a message instead of an
+                // exception; p_data_out becomes a boxed 0, not an array.
+                p_data_out = 0;
+                p_txtError = exception2.Message;
+                return 0;
+            }
+            catch (System.TimeoutException exception3)
+            {
+                p_data_out = 0;
+                p_txtError = exception3.Message;
+                return 0;
+            }
+            catch (System.Exception exception4)
+            {
+                throw new COMException(exception4.Message);
+            }
+        }
+
+        public void Dispose()
+        {
+            if (this.com != null)
+            {
+                // A faulted WCF channel throws on Close, so it is aborted instead.
+                if (((IClientChannel)this.com).State == CommunicationState.Faulted)
+                {
+                    ((IClientChannel)this.com).Abort();
+                }
+                else
+                {
+                    ((IClientChannel)this.com).Close();
+                }
+            }
+        }
+    }
+}

@@ -11,6 +11,7 @@ namespace KactusDiscovery
         {
             // The contract requires sessions, which net.tcp carries.
             ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None), new EndpointAddress("net.tcp://" + server + ":" + port + "/"));
+            OperationKnownTypesBehavior.Apply(factory.Endpoint);
             this.Channel = factory.CreateChannel();
         }
 

@@ -21,7 +21,7 @@ namespace AppServer
         {
             AppService.Providers = providers;
             ServiceHost host = new ServiceHost(typeof(AppService), new Uri("net.tcp://127.0.0.1:" + port + "/"));
-            host.AddServiceEndpoint(typeof(IKNmAjcauWCF), new NetTcpBinding(SecurityMode.None), "");
+            KactusDiscovery.OperationKnownTypesBehavior.Apply(host.AddServiceEndpoint(typeof(IKNmAjcauWCF), new NetTcpBinding(SecurityMode.None), ""));
             host.Open();
             return host;
         }

@@ -48,8 +48,8 @@ namespace KNmAjcauBD
             }
             catch (CommunicationException)
             {
-                // A dropped connection or a timeout gets one reconnect and one retry. The retry
-                // sits outside any handler, so its exceptions reach the COM caller unwrapped.
+                // A dropped connection gets one reconnect and one retry. The retry sits outside
+                // any handler, so its exceptions reach the COM caller unwrapped.
                 InicializaServer();
                 obj2 = this.com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 if (obj2 == null)
@@ -58,15 +58,10 @@ namespace KNmAjcauBD
                 }
                 return obj2;
             }
-            catch (System.TimeoutException)
+            catch (System.TimeoutException exception2)
             {
-                InicializaServer();
-                obj2 = this.com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (obj2 == null)
-                {
-                    return System.DBNull.Value;
-                }
-                return obj2;
+                // A timeout is not replayed: the server may already have applied the delta.
+                throw new COMException(Convert.ToString(exception2.GetType().FullName) + Message);
             }
             catch (System.Exception exception3)
             {
@@ -398,14 +393,10 @@ namespace KNmAjcauBD
                 pDataOUT = objArray3;
                 return (int)obj4;
             }
-            catch (System.TimeoutException)
+            catch (System.TimeoutException exception2)
             {
-                InicializaServer();
-                objArray = (object[])pDataIN;
-                objArray3 = null;
-                object obj3 = this.com.EjecutarSQL(objArray, out objArray3, out pStError);
-                pDataOUT = objArray3;
-                return (int)obj3;
+                // A timeout is not replayed: the server may already have run the statement.
+                throw new COMException(exception2.GetType().FullName + "  " + Message);
             }
             catch (System.Exception exception3)
             {
@@ -455,7 +446,11 @@ namespace KNmAjcauBD
             this.g_valueA = valueA;
             this.g_valueB = valueB;
             // The endpoint values are kept so InicializaServer can rebuild the channel later; the
-            // channel they replace is not closed.
+            // channel they replace is aborted.
+            if (this.com != null)
+            {
+                ((IClientChannel)this.com).Abort();
+            }
             this.com = new ServiceWrapper<ServiceReference.IKNmAjcauWCF>(valueA, valueB).Channel;
         }
 

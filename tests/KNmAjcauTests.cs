@@ -4,8 +4,10 @@ namespace KNmAjcauBD.Tests
     using System.IO;
     using System.Net;
     using System.Net.Sockets;
+    using System.Reflection;
     using System.Runtime.InteropServices;
     using System.ServiceModel;
+    using System.Threading;
     using Xunit;
 
     /// <summary>
@@ -16,7 +18,7 @@ namespace KNmAjcauBD.Tests
     public class KNmAjcauTests : IDisposable
     {
         private readonly int port;
-        private readonly StringWriter received = new StringWriter();
+        private readonly SlowWriter received = new SlowWriter();
         private ServiceHost host;
 
         public KNmAjcauTests()
@@ -39,6 +41,23 @@ namespace KNmAjcauBD.Tests
             KNmAjcau bridge = new KNmAjcau();
             bridge.Set_Appserver("127.0.0.1", this.port.ToString());
             return bridge;
+        }
+
+        /// <summary>
+        /// Holds the stand-in's reply to one operation, after that operation has run, past the
+        /// one-second timeout that the bridge's channel is given here.
+        /// </summary>
+        private KNmAjcau TimedOutOn(string operation)
+        {
+            KNmAjcau bridge = this.LoggedIn();
+            ((IContextChannel)typeof(KNmAjcau).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(bridge)).OperationTimeout = TimeSpan.FromSeconds(1);
+            this.received.SlowOperation = operation + "(";
+            return bridge;
+        }
+
+        private int Count(string operation)
+        {
+            return this.received.ToString().Split(new[] { operation + "(" }, StringSplitOptions.None).Length - 1;
         }
 
         private KNmAjcau LoggedIn()
@@ -80,6 +99,9 @@ namespace KNmAjcauBD.Tests
             Assert.Equal(1, this.LoggedIn().EjecutarSQL(new object[] { "SELECT 1" }, out data, out error));
             Assert.Equal(new object[] { "SELECT 1" }, (object[])data);
             Assert.Equal("", error);
+            KNmAjcau timedOut = this.TimedOutOn("EjecutarSQL");
+            Assert.Contains("El tiempo de inactividad ha sido superado", Assert.Throws<COMException>(() => timedOut.EjecutarSQL(new object[] { "INSERT" }, out data, out error)).Message);
+            Assert.Equal(2, this.Count("EjecutarSQL"));
         }
 
         [Fact]
@@ -139,6 +161,9 @@ namespace KNmAjcauBD.Tests
             bridge.AS_Execute("Clientes", "cmd", ref parameters, ref owner);
             Assert.Contains("AS_Execute(Clientes, cmd, p, o)", this.received.ToString());
             Assert.Equal(new object[] { "" }, bridge.AS_DataRequest("Clientes", DBNull.Value));
+            KNmAjcau timedOut = this.TimedOutOn("AS_ApplyUpdates");
+            Assert.Contains("El tiempo de inactividad ha sido superado", Assert.Throws<COMException>(() => timedOut.AS_ApplyUpdates("Clientes", "d", 0, out errorCount, ref owner)).Message);
+            Assert.Equal(2, this.Count("AS_ApplyUpdates"));
         }
 
         [Fact]
@@ -153,7 +178,7 @@ namespace KNmAjcauBD.Tests
             object owner = null;
             object[] records = (object[])retried.AS_GetRecords("Clientes", 2, out recsOut, 0, "cmd", ref parameters, ref owner);
             Assert.Equal("Clientes", records[0]);
-            Assert.Equal(3, this.received.ToString().Split(new[] { "ProgramLogin(" }, StringSplitOptions.None).Length - 1);
+            Assert.Equal(3, this.Count("ProgramLogin"));
             object data;
             COMException exception = Assert.Throws<COMException>(() => notRetried.Generic(new object[] { 1 }, out data));
             Assert.Contains("El tiempo de inactividad ha sido superado", exception.Message);
@@ -184,6 +209,23 @@ namespace KNmAjcauBD.Tests
             Assert.Equal(0, bridge.ProgramLogin(new object[] { "admin" }, out data, out error));
             Assert.Equal(0, data);
             Assert.False(string.IsNullOrEmpty(error));
+        }
+    }
+
+    /// <summary>
+    /// Keeps what the stand-in prints, and sleeps after the line of the slow operation.
+    /// </summary>
+    internal class SlowWriter : StringWriter
+    {
+        public string SlowOperation;
+
+        public override void WriteLine(string value)
+        {
+            base.WriteLine(value);
+            if (this.SlowOperation != null && value.StartsWith(this.SlowOperation))
+            {
+                Thread.Sleep(1500);
+            }
         }
     }
 }

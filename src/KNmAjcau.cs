@@ -17,8 +17,8 @@ namespace KNmAjcauBD
         private object g_data_in;
         private object g_data_out;
         private string g_Txterror;
-        private string g_valueA;
-        private string g_valueB;
+        private string g_server;
+        private string g_port;
         /// <summary>
         /// Spanish inactivity notice shown to COM callers on timeouts and connection loss.
         /// </summary>
@@ -441,17 +441,17 @@ namespace KNmAjcauBD
             }
         }
 
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string server, string port)
         {
-            this.g_valueA = valueA;
-            this.g_valueB = valueB;
+            this.g_server = server;
+            this.g_port = port;
             // The endpoint values are kept so InicializaServer can rebuild the channel later; the
             // channel they replace is aborted.
             if (this.com != null)
             {
                 ((IClientChannel)this.com).Abort();
             }
-            this.com = new ServiceWrapper<ServiceReference.IKNmAjcauWCF>(valueA, valueB).Channel;
+            this.com = new ServiceWrapper<ServiceReference.IKNmAjcauWCF>(server, port).Channel;
         }
 
         public int GenerarRMT(object pDataIN)
@@ -486,7 +486,7 @@ namespace KNmAjcauBD
         /// </summary>
         private void InicializaServer()
         {
-            this.Set_Appserver(this.g_valueA, this.g_valueB);
+            this.Set_Appserver(this.g_server, this.g_port);
             // ProgramLogin reports communication failures and timeouts as 0, not 1, so a login
             // that fails for those reasons lets the caller's retry go ahead.
             if (this.ProgramLogin(this.g_data_in, out this.g_data_out, out this.g_Txterror) == 1)

@@ -11,7 +11,7 @@ namespace KNmAjcauBD
     [Guid("24BFF5F5-B0A9-4E8A-90BD-067BF8D7ED90")]
     public interface IAppServerBridge
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string server, string port);
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         int Generic(object pDataIN, out object pDataOUT);
         DateTime BuscarFechaServidor();

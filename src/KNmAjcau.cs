@@ -58,14 +58,14 @@ namespace KNmAjcauBD
                 }
                 return obj2;
             }
-            catch (System.TimeoutException exception2)
+            catch (System.TimeoutException exception)
             {
                 // A timeout is not replayed: the server may already have applied the delta.
-                throw new COMException(Convert.ToString(exception2.GetType().FullName) + Message);
+                throw new COMException(Convert.ToString(exception.GetType().FullName) + Message);
             }
-            catch (System.Exception exception3)
+            catch (System.Exception exception)
             {
-                throw new COMException(Convert.ToString(exception3.GetType().FullName) + exception3.Message);
+                throw new COMException(Convert.ToString(exception.GetType().FullName) + exception.Message);
             }
         }
 
@@ -98,13 +98,13 @@ namespace KNmAjcauBD
                 InicializaServer();
                 return this.com.AS_DataRequest(ProviderName, objArray);
             }
-            catch (System.TimeoutException exception3)
+            catch (System.TimeoutException exception)
             {
-                throw new COMException(Convert.ToString(exception3.GetType().FullName) + Message);
+                throw new COMException(Convert.ToString(exception.GetType().FullName) + Message);
             }
-            catch (System.Exception exception4)
+            catch (System.Exception exception)
             {
-                throw new COMException(Convert.ToString(exception4.GetType().FullName) + exception4.Message);
+                throw new COMException(Convert.ToString(exception.GetType().FullName) + exception.Message);
             }
         }
 
@@ -118,19 +118,19 @@ namespace KNmAjcauBD
             {
                 throw new COMException(exception.Message);
             }
-            catch (CommunicationException exception2)
+            catch (CommunicationException exception)
             {
                 // No reconnect here: the command is not replayed, and communication failures
                 // report only their own message.
-                throw new COMException(exception2.Message);
+                throw new COMException(exception.Message);
             }
-            catch (System.TimeoutException exception3)
+            catch (System.TimeoutException exception)
             {
-                throw new COMException(Convert.ToString(exception3.GetType().FullName) + Message);
+                throw new COMException(Convert.ToString(exception.GetType().FullName) + Message);
             }
-            catch (System.Exception exception4)
+            catch (System.Exception exception)
             {
-                throw new COMException(Convert.ToString(exception4.GetType().FullName) + exception4.Message);
+                throw new COMException(Convert.ToString(exception.GetType().FullName) + exception.Message);
             }
         }
 
@@ -149,13 +149,13 @@ namespace KNmAjcauBD
                 InicializaServer();
                 return this.com.AS_GetParams(ProviderName, ref OwnerData);
             }
-            catch (System.TimeoutException exception3)
+            catch (System.TimeoutException exception)
             {
-                throw new COMException(Convert.ToString(exception3.GetType().FullName) + Message);
+                throw new COMException(Convert.ToString(exception.GetType().FullName) + Message);
             }
-            catch (System.Exception exception4)
+            catch (System.Exception exception)
             {
-                throw new COMException(Convert.ToString(exception4.GetType().FullName) + exception4.Message);
+                throw new COMException(Convert.ToString(exception.GetType().FullName) + exception.Message);
             }
         }
 
@@ -174,13 +174,13 @@ namespace KNmAjcauBD
                 InicializaServer();
                 return this.com.AS_GetProviderNames();
             }
-            catch (System.TimeoutException exception3)
+            catch (System.TimeoutException exception)
             {
-                throw new COMException(Convert.ToString(exception3.GetType().FullName) + Message);
+                throw new COMException(Convert.ToString(exception.GetType().FullName) + Message);
             }
-            catch (System.Exception exception4)
+            catch (System.Exception exception)
             {
-                throw new COMException(Convert.ToString(exception4.GetType().FullName) + exception4.Message);
+                throw new COMException(Convert.ToString(exception.GetType().FullName) + exception.Message);
             }
         }
 
@@ -232,9 +232,9 @@ namespace KNmAjcauBD
                 Params = "";
                 return obj2;
             }
-            catch (System.Exception exception3)
+            catch (System.Exception exception)
             {
-                throw new COMException(Convert.ToString(exception3.GetType().FullName) + exception3.Message);
+                throw new COMException(Convert.ToString(exception.GetType().FullName) + exception.Message);
             }
         }
 
@@ -253,13 +253,13 @@ namespace KNmAjcauBD
                 InicializaServer();
                 return this.com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
             }
-            catch (System.TimeoutException exception3)
+            catch (System.TimeoutException exception)
             {
-                throw new COMException(Convert.ToString(exception3.GetType().FullName) + Message);
+                throw new COMException(Convert.ToString(exception.GetType().FullName) + Message);
             }
-            catch (System.Exception exception4)
+            catch (System.Exception exception)
             {
-                throw new COMException(Convert.ToString(exception4.GetType().FullName) + exception4.Message);
+                throw new COMException(Convert.ToString(exception.GetType().FullName) + exception.Message);
             }
         }
 
@@ -273,19 +273,19 @@ namespace KNmAjcauBD
             {
                 throw new COMException(exception.Message);
             }
-            catch (CommunicationException exception2)
+            catch (CommunicationException exception)
             {
                 // These wrapped calls never reconnect. Connection loss and timeouts both report
                 // the inactivity message, with the type name separated by two spaces.
-                throw new COMException(exception2.GetType().FullName + "  " + Message);
+                throw new COMException(exception.GetType().FullName + "  " + Message);
             }
-            catch (System.TimeoutException exception3)
+            catch (System.TimeoutException exception)
             {
-                throw new COMException(exception3.GetType().FullName + "  " + Message);
+                throw new COMException(exception.GetType().FullName + "  " + Message);
             }
-            catch (System.Exception exception4)
+            catch (System.Exception exception)
             {
-                throw new COMException(exception4.GetType().FullName + "  " + exception4.Message);
+                throw new COMException(exception.GetType().FullName + "  " + exception.Message);
             }
         }
 
@@ -300,17 +300,17 @@ namespace KNmAjcauBD
             {
                 throw new COMException(exception.Message);
             }
-            catch (CommunicationException exception2)
+            catch (CommunicationException exception)
             {
-                throw new COMException(exception2.GetType().FullName + "  " + Message);
+                throw new COMException(exception.GetType().FullName + "  " + Message);
             }
-            catch (System.TimeoutException exception3)
+            catch (System.TimeoutException exception)
             {
-                throw new COMException(exception3.GetType().FullName + "  " + Message);
+                throw new COMException(exception.GetType().FullName + "  " + Message);
             }
-            catch (System.Exception exception4)
+            catch (System.Exception exception)
             {
-                throw new COMException(exception4.GetType().FullName + "  " + exception4.Message);
+                throw new COMException(exception.GetType().FullName + "  " + exception.Message);
             }
         }
 
@@ -327,17 +327,17 @@ namespace KNmAjcauBD
             {
                 throw new COMException(exception.Message);
             }
-            catch (CommunicationException exception2)
+            catch (CommunicationException exception)
             {
-                throw new COMException(exception2.GetType().FullName + "  " + Message);
+                throw new COMException(exception.GetType().FullName + "  " + Message);
             }
-            catch (System.TimeoutException exception3)
+            catch (System.TimeoutException exception)
             {
-                throw new COMException(exception3.GetType().FullName + "  " + Message);
+                throw new COMException(exception.GetType().FullName + "  " + Message);
             }
-            catch (System.Exception exception4)
+            catch (System.Exception exception)
             {
-                throw new COMException(exception4.GetType().FullName + "  " + exception4.Message);
+                throw new COMException(exception.GetType().FullName + "  " + exception.Message);
             }
         }
 
@@ -351,17 +351,17 @@ namespace KNmAjcauBD
             {
                 throw new COMException(exception.Message);
             }
-            catch (CommunicationException exception2)
+            catch (CommunicationException exception)
             {
-                throw new COMException(exception2.GetType().FullName + "  " + Message);
+                throw new COMException(exception.GetType().FullName + "  " + Message);
             }
-            catch (System.TimeoutException exception3)
+            catch (System.TimeoutException exception)
             {
-                throw new COMException(exception3.GetType().FullName + "  " + Message);
+                throw new COMException(exception.GetType().FullName + "  " + Message);
             }
-            catch (System.Exception exception4)
+            catch (System.Exception exception)
             {
-                throw new COMException(exception4.GetType().FullName + "  " + exception4.Message);
+                throw new COMException(exception.GetType().FullName + "  " + exception.Message);
             }
         }
 
@@ -393,14 +393,14 @@ namespace KNmAjcauBD
                 pDataOUT = objArray3;
                 return (int)obj4;
             }
-            catch (System.TimeoutException exception2)
+            catch (System.TimeoutException exception)
             {
                 // A timeout is not replayed: the server may already have run the statement.
-                throw new COMException(exception2.GetType().FullName + "  " + Message);
+                throw new COMException(exception.GetType().FullName + "  " + Message);
             }
-            catch (System.Exception exception3)
+            catch (System.Exception exception)
             {
-                throw new COMException(exception3.GetType().FullName + "  " + exception3.Message);
+                throw new COMException(exception.GetType().FullName + "  " + exception.Message);
             }
         }
 
@@ -426,18 +426,18 @@ namespace KNmAjcauBD
             {
                 throw new COMException(exception.Message);
             }
-            catch (CommunicationException exception2)
+            catch (CommunicationException exception)
             {
                 // The type name is joined directly to the message, with no separator.
-                throw new COMException(exception2.GetType().FullName + Message);
+                throw new COMException(exception.GetType().FullName + Message);
             }
-            catch (System.TimeoutException exception3)
+            catch (System.TimeoutException exception)
             {
-                throw new COMException(exception3.GetType().FullName + Message);
+                throw new COMException(exception.GetType().FullName + Message);
             }
-            catch (System.Exception exception4)
+            catch (System.Exception exception)
             {
-                throw new COMException(exception4.GetType().FullName + exception4.Message);
+                throw new COMException(exception.GetType().FullName + exception.Message);
             }
         }
 
@@ -465,17 +465,17 @@ namespace KNmAjcauBD
             {
                 throw new COMException(exception.Message);
             }
-            catch (CommunicationException exception2)
+            catch (CommunicationException exception)
             {
-                throw new COMException(exception2.GetType().FullName + "  " + Message);
+                throw new COMException(exception.GetType().FullName + "  " + Message);
             }
-            catch (System.TimeoutException exception3)
+            catch (System.TimeoutException exception)
             {
-                throw new COMException(exception3.GetType().FullName + "  " + Message);
+                throw new COMException(exception.GetType().FullName + "  " + Message);
             }
-            catch (System.Exception exception4)
+            catch (System.Exception exception)
             {
-                throw new COMException(exception4.GetType().FullName + "  " + exception4.Message);
+                throw new COMException(exception.GetType().FullName + "  " + exception.Message);
             }
         }
 
@@ -516,23 +516,23 @@ namespace KNmAjcauBD
             {
                 throw new COMException(exception.Message);
             }
-            catch (CommunicationException exception2)
+            catch (CommunicationException exception)
             {
                 // Connection failures are returned as a status of 0 with a message instead of an
                 // exception; p_data_out becomes a boxed 0, not an array.
                 p_data_out = 0;
-                p_txtError = exception2.Message;
+                p_txtError = exception.Message;
                 return 0;
             }
-            catch (System.TimeoutException exception3)
+            catch (System.TimeoutException exception)
             {
                 p_data_out = 0;
-                p_txtError = exception3.Message;
+                p_txtError = exception.Message;
                 return 0;
             }
-            catch (System.Exception exception4)
+            catch (System.Exception exception)
             {
-                throw new COMException(exception4.Message);
+                throw new COMException(exception.Message);
             }
         }
 

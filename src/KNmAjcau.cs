@@ -61,11 +61,11 @@ namespace KNmAjcauBD
             catch (System.TimeoutException exception)
             {
                 // A timeout is not replayed: the server may already have applied the delta.
-                throw new COMException(Convert.ToString(exception.GetType().FullName) + Message);
+                throw new COMException(exception.GetType().FullName + Message);
             }
             catch (System.Exception exception)
             {
-                throw new COMException(Convert.ToString(exception.GetType().FullName) + exception.Message);
+                throw new COMException(exception.GetType().FullName + exception.Message);
             }
         }
 
@@ -100,11 +100,11 @@ namespace KNmAjcauBD
             }
             catch (System.TimeoutException exception)
             {
-                throw new COMException(Convert.ToString(exception.GetType().FullName) + Message);
+                throw new COMException(exception.GetType().FullName + Message);
             }
             catch (System.Exception exception)
             {
-                throw new COMException(Convert.ToString(exception.GetType().FullName) + exception.Message);
+                throw new COMException(exception.GetType().FullName + exception.Message);
             }
         }
 
@@ -126,11 +126,11 @@ namespace KNmAjcauBD
             }
             catch (System.TimeoutException exception)
             {
-                throw new COMException(Convert.ToString(exception.GetType().FullName) + Message);
+                throw new COMException(exception.GetType().FullName + Message);
             }
             catch (System.Exception exception)
             {
-                throw new COMException(Convert.ToString(exception.GetType().FullName) + exception.Message);
+                throw new COMException(exception.GetType().FullName + exception.Message);
             }
         }
 
@@ -151,11 +151,11 @@ namespace KNmAjcauBD
             }
             catch (System.TimeoutException exception)
             {
-                throw new COMException(Convert.ToString(exception.GetType().FullName) + Message);
+                throw new COMException(exception.GetType().FullName + Message);
             }
             catch (System.Exception exception)
             {
-                throw new COMException(Convert.ToString(exception.GetType().FullName) + exception.Message);
+                throw new COMException(exception.GetType().FullName + exception.Message);
             }
         }
 
@@ -176,11 +176,11 @@ namespace KNmAjcauBD
             }
             catch (System.TimeoutException exception)
             {
-                throw new COMException(Convert.ToString(exception.GetType().FullName) + Message);
+                throw new COMException(exception.GetType().FullName + Message);
             }
             catch (System.Exception exception)
             {
-                throw new COMException(Convert.ToString(exception.GetType().FullName) + exception.Message);
+                throw new COMException(exception.GetType().FullName + exception.Message);
             }
         }
 
@@ -234,7 +234,7 @@ namespace KNmAjcauBD
             }
             catch (System.Exception exception)
             {
-                throw new COMException(Convert.ToString(exception.GetType().FullName) + exception.Message);
+                throw new COMException(exception.GetType().FullName + exception.Message);
             }
         }
 
@@ -255,11 +255,11 @@ namespace KNmAjcauBD
             }
             catch (System.TimeoutException exception)
             {
-                throw new COMException(Convert.ToString(exception.GetType().FullName) + Message);
+                throw new COMException(exception.GetType().FullName + Message);
             }
             catch (System.Exception exception)
             {
-                throw new COMException(Convert.ToString(exception.GetType().FullName) + exception.Message);
+                throw new COMException(exception.GetType().FullName + exception.Message);
             }
         }
 

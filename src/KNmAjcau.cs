@@ -196,8 +196,8 @@ namespace KNmAjcauBD
             {
                 Params = "";
             }
-            object[] objArray = null;
-            if ((Params is object[]) && !(Params is System.DBNull))
+            object[] objArray;
+            if (Params is object[])
             {
                 objArray = (object[])Params;
             }
@@ -293,8 +293,7 @@ namespace KNmAjcauBD
         {
             try
             {
-                object[] objArray = (object[])pDataIN;
-                this.com.AsignaEmpresa(objArray);
+                this.com.AsignaEmpresa((object[])pDataIN);
             }
             catch (FaultException exception)
             {
@@ -318,10 +317,9 @@ namespace KNmAjcauBD
         {
             try
             {
-                object[] objArray = (object[])pArrPrograma;
-                object[] objArray2 = null;
-                this.com.BuscarPathProgramaArreglo(objArray, pStParams, pStTipUsua, pStCodUsua, out objArray2);
-                pDataOUT = objArray2;
+                object[] dataOut;
+                this.com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out dataOut);
+                pDataOUT = dataOut;
             }
             catch (FaultException exception)
             {
@@ -367,16 +365,12 @@ namespace KNmAjcauBD
 
         public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
         {
-            object[] objArray;
-            object[] objArray3;
             try
             {
-                objArray = (object[])pDataIN;
-                object[] objArray2 = null;
-                object obj2 = this.com.EjecutarSQL(objArray, out objArray2, out pStError);
-                pDataOUT = objArray2;
-                // The contract returns int, so boxing and unboxing to int always matches.
-                return (int)obj2;
+                object[] dataOut;
+                int result = this.com.EjecutarSQL((object[])pDataIN, out dataOut, out pStError);
+                pDataOUT = dataOut;
+                return result;
             }
             catch (FaultException exception)
             {
@@ -387,11 +381,10 @@ namespace KNmAjcauBD
                 // The input is cast again and pDataOUT is reset from a fresh array, so the retry
                 // does not reuse anything from the failed attempt.
                 InicializaServer();
-                objArray = (object[])pDataIN;
-                objArray3 = null;
-                object obj4 = this.com.EjecutarSQL(objArray, out objArray3, out pStError);
-                pDataOUT = objArray3;
-                return (int)obj4;
+                object[] dataOut;
+                int result = this.com.EjecutarSQL((object[])pDataIN, out dataOut, out pStError);
+                pDataOUT = dataOut;
+                return result;
             }
             catch (System.TimeoutException exception)
             {
@@ -417,10 +410,10 @@ namespace KNmAjcauBD
             }
             try
             {
-                object[] objArray2 = null;
-                object obj2 = this.com.Generic(objArray, out objArray2);
-                pDataOUT = objArray2;
-                return (int)obj2;
+                object[] dataOut;
+                int result = this.com.Generic(objArray, out dataOut);
+                pDataOUT = dataOut;
+                return result;
             }
             catch (FaultException exception)
             {
@@ -458,8 +451,7 @@ namespace KNmAjcauBD
         {
             try
             {
-                object[] objArray = (object[])pDataIN;
-                return this.com.GenerarRMT(objArray);
+                return this.com.GenerarRMT((object[])pDataIN);
             }
             catch (FaultException exception)
             {
@@ -506,11 +498,10 @@ namespace KNmAjcauBD
                 // The payload is stored before the cast and the call, so InicializaServer can
                 // replay this login after a reconnect even if the call itself fails.
                 this.g_data_in = p_data_in;
-                object[] objArray = (object[])p_data_in;
-                object[] objArray2 = null;
-                int num = this.com.ProgramLogin(objArray, out objArray2, out p_txtError);
-                p_data_out = objArray2;
-                return num;
+                object[] dataOut;
+                int result = this.com.ProgramLogin((object[])p_data_in, out dataOut, out p_txtError);
+                p_data_out = dataOut;
+                return result;
             }
             catch (FaultException exception)
             {

@@ -30,17 +30,17 @@ namespace KNmAjcauBD
 
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
-            object obj2;
+            object result;
             try
             {
-                obj2 = this.com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (obj2 == null)
+                result = this.com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                if (result == null)
                 {
                     // A null result becomes DBNull.Value so the COM caller receives a Null variant
                     // rather than Nothing.
                     return System.DBNull.Value;
                 }
-                return obj2;
+                return result;
             }
             catch (FaultException exception)
             {
@@ -51,12 +51,12 @@ namespace KNmAjcauBD
                 // A dropped connection gets one reconnect and one retry. The retry sits outside
                 // any handler, so its exceptions reach the COM caller unwrapped.
                 InicializaServer();
-                obj2 = this.com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (obj2 == null)
+                result = this.com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                if (result == null)
                 {
                     return System.DBNull.Value;
                 }
-                return obj2;
+                return result;
             }
             catch (System.TimeoutException exception)
             {
@@ -71,21 +71,21 @@ namespace KNmAjcauBD
 
         public object AS_DataRequest(string ProviderName, object Data)
         {
-            object[] objArray;
+            object[] dataArray;
             // A Null variant from COM is sent as a one-element array holding an empty string,
             // because the contract takes object[]. Any other value that is not object[] makes the
             // cast throw InvalidCastException, which surfaces as a COMException.
             if (!(Data is System.DBNull))
             {
-                objArray = (object[])Data;
+                dataArray = (object[])Data;
             }
             else
             {
-                objArray = new object[] { "" };
+                dataArray = new object[] { "" };
             }
             try
             {
-                return this.com.AS_DataRequest(ProviderName, objArray);
+                return this.com.AS_DataRequest(ProviderName, dataArray);
             }
             catch (FaultException exception)
             {
@@ -96,7 +96,7 @@ namespace KNmAjcauBD
                 // Only communication failures are retried here; a timeout goes straight back to
                 // the caller with the inactivity message.
                 InicializaServer();
-                return this.com.AS_DataRequest(ProviderName, objArray);
+                return this.com.AS_DataRequest(ProviderName, dataArray);
             }
             catch (System.TimeoutException exception)
             {
@@ -196,22 +196,22 @@ namespace KNmAjcauBD
             {
                 Params = "";
             }
-            object[] objArray;
+            object[] paramsArray;
             if (Params is object[])
             {
-                objArray = (object[])Params;
+                paramsArray = (object[])Params;
             }
             else
             {
-                objArray = new object[] { Params };
+                paramsArray = new object[] { Params };
             }
             try
             {
-                object obj4 = this.com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref objArray, ref OwnerData);
-                // Params always comes back as "", so values the server writes into objArray never
+                object result = this.com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref paramsArray, ref OwnerData);
+                // Params always comes back as "", so values the server writes into paramsArray never
                 // reach the COM caller.
                 Params = "";
-                return obj4;
+                return result;
             }
             catch (FaultException exception)
             {
@@ -220,17 +220,17 @@ namespace KNmAjcauBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                object obj3 = this.com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref objArray, ref OwnerData);
+                object result = this.com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref paramsArray, ref OwnerData);
                 Params = "";
-                return obj3;
+                return result;
             }
             catch (System.TimeoutException)
             {
                 // Unlike AS_DataRequest, this method also retries after a timeout.
                 InicializaServer();
-                object obj2 = this.com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref objArray, ref OwnerData);
+                object result = this.com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref paramsArray, ref OwnerData);
                 Params = "";
-                return obj2;
+                return result;
             }
             catch (System.Exception exception)
             {
@@ -399,19 +399,19 @@ namespace KNmAjcauBD
 
         public int Generic(object pDataIN, out object pDataOUT)
         {
-            object[] objArray;
+            object[] dataIn;
             if (pDataIN is System.DBNull)
             {
-                objArray = new object[] { "" };
+                dataIn = new object[] { "" };
             }
             else
             {
-                objArray = (object[])pDataIN;
+                dataIn = (object[])pDataIN;
             }
             try
             {
                 object[] dataOut;
-                int result = this.com.Generic(objArray, out dataOut);
+                int result = this.com.Generic(dataIn, out dataOut);
                 pDataOUT = dataOut;
                 return result;
             }
